@@ -1,0 +1,34 @@
+using System;
+
+[Serializable]
+public class MenuHistory
+{
+    public int process;
+
+    public MenuList menuList;
+
+    private bool ki;
+
+public MenuHistory()
+{
+    // ki starts false, so a new object always sets process to 888.
+    if (ki) return;
+    process = 888;
+    ki = true;
+}
+
+    public MenuHistory(MenuList ml, MenuHistory lp)
+    {
+        if (!ki)
+        {
+            process = 888;
+            ki = true;
+        }
+        menuList = ml;
+        // A process of -1 takes the previous history entry's process, so lp must be non-null then.
+        if (ml.process == -1)
+            process = lp.process;
+        else
+            process = ml.process;
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class matSet
+{
+public matSet() { }
+
+    /// <summary>
+    /// Texture scale and shift pair for a material.
+    /// </summary>
+    public Vector2 tiling;
+
+    public Vector2 offset;
+}
