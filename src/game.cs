@@ -58,6 +58,7 @@ public class game{
 			FileUtilities.makePath (documentPath);		
 			savePath = documentPath + "GameData";
 			settingPath = documentPath + "Setting";
+			playerSkillPath = documentPath + "PlayerSkill";
 		} else	documentPath = savePath = null;
 	}
 }

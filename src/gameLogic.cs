@@ -586,7 +586,7 @@ public class gameLogic : MonoBehaviour
 
 		data.Game.menuG.upHistoryScore (false);
 		data.Game.menuG.StartCoroutine (data.Game.menuG.upHSActive (true));
-		data.Game.sys.display_Info(data.player.challengeOver() ? "Tap to continue..." : "Tap to back...");//挑战成功后返回
+		data.Game.sys.display_Info(data.player.challengeOver() is true ? "Tap to continue..." : "Tap to back...");//挑战成功后返回
 	}
 
 	public void _game_Quit()//event 18 = B菜单的点击事件
