@@ -134,6 +134,7 @@ public static class Levels
 	{
 		GameObject camera = Obj("Main Camera", null, 0, 1, -10);
 		Camera cam = Add<Camera>(camera);
+		cam.nearClipPlane = 0.01f;
 		Transform ct = camera.transform;
 
 		GameObject sysGo = Obj("system", null, 0, 0, 0);

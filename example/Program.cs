@@ -21,16 +21,29 @@ public static class Program
 		return 0;
 	}
 
-	// A fresh start, as a new run of the app: the engine's scene and the game's statics are new.
+	// A fresh start, as a new run of the app: the engine's scene is new, and the statics of the game and of the
+	// plug-in stand-ins are put back as they were at the first start (objects made anew by their own constructors).
 	public static void Boot(string level)
 	{
+		if (statics == null)
+		{
+			statics = new List<(FieldInfo, object)>();
+			foreach (Type t in typeof(data).Assembly.GetTypes().Concat(typeof(Billing).Assembly.GetTypes()))
+			{
+				if (t.Namespace != null || t.IsNested || t.IsGenericTypeDefinition) continue;
+				System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+					if (!f.IsLiteral && !f.IsInitOnly) statics.Add((f, f.GetValue(null)));
+			}
+		}
+		foreach ((FieldInfo f, object v) in statics)
+			f.SetValue(null, v == null || v is string || v.GetType().IsValueType ? v : v is Array a ? a.Clone() : Activator.CreateInstance(v.GetType(), true));
 		Engine.Reset();
-		foreach (Type t in typeof(data).Assembly.GetTypes().Concat(typeof(Billing).Assembly.GetTypes()))
-			if (t.Namespace == null && t.TypeInitializer != null && !t.IsGenericTypeDefinition) t.TypeInitializer.Invoke(null, null);
 		Engine.LevelBuilder = Levels.Build;
 		Application.LoadLevel(level);
 		Engine.Step();
 	}
+	static List<(FieldInfo, object)> statics;
 
 	// Runs one command line; false once the game quits.
 	public static bool Command(string line, TextWriter output)

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 public static class GameCenter
 {
-	static readonly Dictionary<string, long> scores = new Dictionary<string, long>();
+	static Dictionary<string, long> scores = new Dictionary<string, long>();
 	/// <summary>Last score reported to each leaderboard id.</summary>
 	public static IReadOnlyDictionary<string, long> lastScores { get { return scores; } }
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 public static class MailApp
 {
-	public static readonly List<string[]> sent = new List<string[]>();
+	public static List<string[]> sent = new List<string[]>();
 
 	public static string[] accounts
 	{

@@ -57,6 +57,7 @@ namespace UnityEngine
 			Time.Reset();
 			Input.Reset();
 			Physics.Reset();
+			NetLink.Reset();
 			Random.seed = 1;
 			QuitRequested = loading = inStep = false;
 			frame = 0;

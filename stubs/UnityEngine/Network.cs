@@ -1,7 +1,6 @@
-// Stand-in for Unity's networking (Network, NetworkView RPCs, MasterServer): games on this machine talk over loopback
-// TCP, each from its own address (environment BADMINTON_ADDRESS, default 127.0.0.1); the room list is kept by the
-// game-server stand-in over HTTP (through http_proxy). What arrives reaches scripts on the frame loop only.
-// NetLink, the message link, is shared with the GameKit stand-in. See notes/network-spec.md.
+// Stand-in for Unity's networking (Network, NetworkView RPCs, MasterServer): games on this machine talk over loopback TCP
+// from their own addresses (BADMINTON_ADDRESS); the room list is the game-server stand-in's, over HTTP (http_proxy).
+// What arrives reaches scripts on the frame loop. NetLink is shared with the GameKit stand-in.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -20,30 +19,21 @@ namespace UnityEngine
 	public enum NetworkDisconnection { LostConnection, Disconnected }
 	public enum RPCMode { Server, Others, All }
 
-	[AttributeUsage(AttributeTargets.Method)]
 	public sealed class RPCAttribute : Attribute { }
 
 	public struct NetworkPlayer
 	{
 		public string ipAddress;
 		public int port;
-		public NetworkPlayer(string ipAddress, int port) { this.ipAddress = ipAddress; this.port = port; }
-		public static bool operator ==(NetworkPlayer a, NetworkPlayer b) => a.ipAddress == b.ipAddress && a.port == b.port;
-		public static bool operator !=(NetworkPlayer a, NetworkPlayer b) => !(a == b);
+		public NetworkPlayer(string ip, int port) { ipAddress = ip; this.port = port; }
 		public override string ToString() => ipAddress;
 	}
 
-	public class HostData
-	{
-		public string gameName, comment;
-		public string[] ip;
-		public int port;
-	}
+	public class HostData { public string gameName, comment; public string[] ip; public int port; }
 
-	/// <summary>One TCP connection carrying messages (string arrays). Messages and the drop are handed to the frame loop.</summary>
+	// one TCP connection carrying messages (string arrays); what arrives, and the drop, go to the frame loop
 	public sealed class NetLink
 	{
-		/// <summary>This game's own address.</summary>
 		public static readonly IPAddress Own = IPAddress.Parse(Environment.GetEnvironmentVariable("BADMINTON_ADDRESS") is { Length: > 0 } a ? a : "127.0.0.1");
 		static readonly ConcurrentQueue<Action> inbox = new ConcurrentQueue<Action>();
 
@@ -56,31 +46,26 @@ namespace UnityEngine
 			};
 		}
 
-		/// <summary>Runs the action on the frame loop, in the next BeforeUpdate.</summary>
+		// runs on the frame loop, in the next BeforeUpdate
 		public static void Post(Action act) => inbox.Enqueue(act);
+		public static void Background(Action act) => new Thread(() => { try { act(); } catch (Exception) { } }) { IsBackground = true }.Start();
 
-		/// <summary>Listens on the own address; each accepted connection is handed to the frame loop.</summary>
 		public static TcpListener Listen(int port, Action<TcpListener, TcpClient> accepted)
 		{
 			var l = new TcpListener(Own, port);
 			l.Start();
-			new Thread(() =>
-			{
-				try { while (true) { var c = l.AcceptTcpClient(); Post(() => accepted(l, c)); } }
-				catch (Exception) { }
-			}) { IsBackground = true }.Start();
+			Background(() => { while (true) { var c = l.AcceptTcpClient(); Post(() => accepted(l, c)); } });
 			return l;
 		}
 
-		/// <summary>A connection from the own address (any port); throws when refused.</summary>
 		public static TcpClient Dial(string ip, int port)
 		{
 			var c = new TcpClient(new IPEndPoint(Own, 0));
-			try { c.Connect(ip, port); return c; }
-			catch { c.Close(); throw; }
+			try { c.Connect(ip, port); } catch { c.Close(); throw; }
+			return c;
 		}
 
-		/// <summary>Engine.Reset: every link, listener and pick closed without messages; nothing left queued.</summary>
+		// for Engine.Reset: links, listeners and picks closed quietly, nothing left queued
 		public static void Reset()
 		{
 			Network.Close(false);
@@ -92,21 +77,19 @@ namespace UnityEngine
 		readonly TcpClient tcp;
 		readonly BinaryWriter writer;
 		volatile bool closed;
-		/// <summary>The other end.</summary>
-		public readonly string ip;
+		public readonly string ip; // the other end
 		public readonly int port;
 
-		/// <summary>Starts reading; received and lost run on the frame loop, never after Close.</summary>
+		// received and lost run on the frame loop, never after Close
 		public NetLink(TcpClient tcp, Action<NetLink, string[]> received, Action<NetLink> lost)
 		{
 			this.tcp = tcp;
 			tcp.NoDelay = true;
 			var end = (IPEndPoint)tcp.Client.RemoteEndPoint;
-			ip = end.Address.ToString();
-			port = end.Port;
+			(ip, port) = (end.Address.ToString(), end.Port);
 			writer = new BinaryWriter(tcp.GetStream());
 			var reader = new BinaryReader(tcp.GetStream());
-			new Thread(() =>
+			Background(() =>
 			{
 				try
 				{
@@ -117,24 +100,15 @@ namespace UnityEngine
 						Post(() => { if (!closed) received(this, m); });
 					}
 				}
-				catch (Exception) { }
-				Post(() => { if (!closed) { Close(); lost(this); } });
-			}) { IsBackground = true }.Start();
+				finally { Post(() => { if (!closed) { Close(); lost(this); } }); }
+			});
 		}
 
 		public void Send(params string[] m)
 		{
-			if (closed) return;
-			try
-			{
-				lock (writer)
-				{
-					writer.Write(m.Length);
-					foreach (var s in m) writer.Write(s);
-					writer.Flush();
-				}
-			}
-			catch (Exception) { } // the reader sees the drop
+			if (!closed)
+				try { lock (writer) { writer.Write(m.Length); foreach (var s in m) writer.Write(s); writer.Flush(); } }
+				catch (Exception) { } // the reader sees the drop
 		}
 
 		public void Close() { closed = true; tcp.Close(); }
@@ -145,21 +119,21 @@ namespace UnityEngine
 		static TcpListener listener;
 		static int maxClients;
 		static readonly List<NetLink> clients = new List<NetLink>();
-		static NetLink server;   // a client's link to its server
-		static bool greeted;     // the server accepted us
-		static object attempt;   // the Connect under way
+		static NetLink server;   // a client's, to its server
+		static bool greeted;     // the server took us
+		static object attempt;   // a Connect under way
 
 		public static NetworkPlayer player => new NetworkPlayer(NetLink.Own.ToString(), listener == null ? 0 : ((IPEndPoint)listener.LocalEndpoint).Port);
 		public static bool isServer => listener != null;
 		public static bool isClient => server != null && greeted;
-		public static NetworkPlayer[] connections =>
-			isServer ? clients.Select(Player).ToArray() : isClient ? new[] { Player(server) } : new NetworkPlayer[0];
+		public static NetworkPlayer[] connections => isServer ? clients.Select(Player).ToArray() : isClient ? new[] { Player(server) } : new NetworkPlayer[0];
 
 		static NetworkPlayer Player(NetLink l) => new NetworkPlayer(l.ip, l.port);
+		static bool Busy => isServer || server != null || attempt != null;
 
 		public static NetworkConnectionError InitializeServer(int connections, int listenPort, bool useNat)
 		{
-			if (isServer || server != null || attempt != null) return NetworkConnectionError.CreateSocketOrThreadFailure;
+			if (Busy) return NetworkConnectionError.CreateSocketOrThreadFailure;
 			try { listener = NetLink.Listen(listenPort, Accepted); }
 			catch (Exception) { return NetworkConnectionError.CreateSocketOrThreadFailure; }
 			maxClients = connections;
@@ -182,19 +156,15 @@ namespace UnityEngine
 		public static NetworkConnectionError Connect(string ip, int port) => Connect(new[] { ip }, port);
 		public static NetworkConnectionError Connect(string[] ips, int port)
 		{
-			if (isServer || server != null || attempt != null) return NetworkConnectionError.ConnectionFailed;
+			if (Busy) return NetworkConnectionError.ConnectionFailed;
 			var me = attempt = new object();
-			Task.Run(() =>
+			NetLink.Background(() =>
 			{
 				foreach (var ip in ips)
 					try
 					{
 						var c = NetLink.Dial(ip, port);
-						NetLink.Post(() =>
-						{
-							if (attempt == me) server = new NetLink(c, Received, Lost);
-							else c.Close();
-						});
+						NetLink.Post(() => { if (attempt == me) server = new NetLink(c, Received, Lost); else c.Close(); });
 						return;
 					}
 					catch (Exception) { }
@@ -206,22 +176,21 @@ namespace UnityEngine
 		static void Failed(object me, NetworkConnectionError error)
 		{
 			if (attempt != me) return;
-			attempt = null;
 			server?.Close();
-			server = null;
+			(server, attempt) = (null, null);
 			Engine.SendToAll("OnFailedToConnect", error);
 		}
 
 		static void Received(NetLink l, string[] m)
 		{
-			if (m[0] == "hello" && l == server)
+			if (m[0] == "rpc") Invoke(m[1], m[2], m.Skip(3).Select(Decode).ToArray());
+			else if (l != server) return;
+			else if (m[0] == "full") Failed(attempt, NetworkConnectionError.TooManyConnectedPlayers);
+			else
 			{
-				greeted = true;
-				attempt = null;
+				(greeted, attempt) = (true, null);
 				Engine.SendToAll("OnConnectedToServer");
 			}
-			else if (m[0] == "full" && l == server) Failed(attempt, NetworkConnectionError.TooManyConnectedPlayers);
-			else if (m[0] == "rpc") Invoke(m[1], m[2], m.Skip(3).Select(Decode).ToArray());
 		}
 
 		static void Lost(NetLink l)
@@ -231,26 +200,22 @@ namespace UnityEngine
 			else if (!greeted) Failed(attempt, NetworkConnectionError.ConnectionFailed);
 			else
 			{
-				server = null;
-				greeted = false;
+				(server, greeted) = (null, false);
 				Engine.SendToAll("OnDisconnectedFromServer", NetworkDisconnection.LostConnection);
 			}
 		}
 
 		public static void Disconnect() => Close(true);
 
-		/// <summary>Closes everything (and takes this game's room off the master server); tell: this side gets OnDisconnectedFromServer next frame.</summary>
+		// closes all, takes the room off the master server; tell: OnDisconnectedFromServer here next frame
 		internal static void Close(bool tell)
 		{
 			bool was = isServer || isClient;
 			listener?.Stop();
-			listener = null;
 			clients.ForEach(l => l.Close());
 			clients.Clear();
 			server?.Close();
-			server = null;
-			greeted = false;
-			attempt = null;
+			(listener, server, greeted, attempt) = (null, null, false, null);
 			MasterServer.UnregisterHost();
 			if (was && tell) NetLink.Post(() => Engine.SendToAll("OnDisconnectedFromServer", NetworkDisconnection.Disconnected));
 		}
@@ -261,7 +226,7 @@ namespace UnityEngine
 			if (isClient) server.Send(m);
 		}
 
-		/// <summary>Calls the method on every behaviour of the active objects that hold a NetworkView and have that name.</summary>
+		// every behaviour of the active objects of that name that hold a NetworkView
 		internal static void Invoke(string objectName, string method, object[] args)
 		{
 			foreach (NetworkView v in Object.FindObjectsOfType(typeof(NetworkView)))
@@ -278,50 +243,40 @@ namespace UnityEngine
 			int i => "i" + i.ToString(inv),
 			float f => "f" + f.ToString(inv),
 			bool b => b ? "b1" : "b0",
-			Vector3 v => "v" + v.x.ToString(inv) + " " + v.y.ToString(inv) + " " + v.z.ToString(inv),
-			_ => throw new ArgumentException("RPC argument type not supported: " + a?.GetType()),
+			Vector3 v => FormattableString.Invariant($"v{v.x} {v.y} {v.z}"),
+			_ => throw new ArgumentException("RPC argument type: " + a?.GetType()),
 		};
 
 		static object Decode(string s)
 		{
 			string t = s.Substring(1);
-			switch (s[0])
-			{
-				case 's': return t;
-				case 'i': return int.Parse(t, inv);
-				case 'f': return float.Parse(t, inv);
-				case 'b': return t == "1";
-				default:
-					var p = t.Split(' ').Select(x => float.Parse(x, inv)).ToArray();
-					return new Vector3(p[0], p[1], p[2]);
-			}
+			var p = s[0] == 'v' ? t.Split(' ').Select(x => float.Parse(x, inv)).ToArray() : null;
+			return s[0] switch { 's' => t, 'i' => int.Parse(t, inv), 'f' => float.Parse(t, inv), 'b' => t == "1", _ => new Vector3(p[0], p[1], p[2]) };
 		}
 	}
 
 	public class NetworkView : Behaviour
 	{
-		/// <summary>Others: the other game(s); Server: the server (here, on the server); All: the others, then here at once.</summary>
+		// Others: the other game(s); Server: the server (here, on a server); All: the others, then here at once
 		public void RPC(string name, RPCMode mode, params object[] args)
 		{
-			var m = new[] { "rpc", gameObject.name, name }.Concat(args.Select(Network.Encode)).ToArray();
-			bool here = mode == RPCMode.All || mode == RPCMode.Server && Network.isServer;
-			if (mode != RPCMode.Server || !Network.isServer) Network.Send(m);
-			if (here) Network.Invoke(gameObject.name, name, args);
+			bool local = mode == RPCMode.Server && Network.isServer;
+			if (!local) Network.Send(new[] { "rpc", gameObject.name, name }.Concat(args.Select(Network.Encode)).ToArray());
+			if (local || mode == RPCMode.All) Network.Invoke(gameObject.name, name, args);
 		}
 	}
 
 	public partial class Component { public NetworkView networkView => (NetworkView)GetComponent(typeof(NetworkView)); }
 	public sealed partial class GameObject { public NetworkView networkView => (NetworkView)GetComponent(typeof(NetworkView)); }
 
-	/// <summary>The room list, kept by the game server at http://ipAddress:port/master/ (reached through http_proxy).</summary>
 	public static class MasterServer
 	{
 		public static string ipAddress = "127.0.0.1";
 		public static int port = 23466;
-		static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
-		static Task chain = Task.CompletedTask;   // requests go out one after another, in call order
+		static readonly HttpClient http = new HttpClient();
+		static Task chain = Task.CompletedTask;   // requests go out in call order
 		static volatile HostData[] hosts = new HostData[0];
-		static string[] registered;              // ip, port of this game's room
+		static Dictionary<string, string> registered;   // ip, port of our room
 
 		static void Queue(HttpMethod method, string path, Dictionary<string, string> form, Action<string> done = null)
 		{
@@ -330,35 +285,27 @@ namespace UnityEngine
 			lock (http)
 				chain = chain.ContinueWith(_ =>
 				{
-					try
-					{
-						using var res = http.Send(req);
-						if (res.IsSuccessStatusCode) done?.Invoke(res.Content.ReadAsStringAsync().Result);
-					}
-					catch (Exception) { }
+					using var res = http.Send(req);
+					if (res.IsSuccessStatusCode) done?.Invoke(res.Content.ReadAsStringAsync().Result);
 				}, TaskScheduler.Default);
 		}
 
 		public static void RegisterHost(string gameType, string gameName, string comment = "")
 		{
-			registered = new[] { Network.player.ipAddress, Network.player.port.ToString() };
-			Queue(HttpMethod.Post, "/master/register", new Dictionary<string, string> {
-				["gameType"] = gameType, ["gameName"] = gameName, ["comment"] = comment ?? "", ["ip"] = registered[0], ["port"] = registered[1] });
+			registered = new Dictionary<string, string> { ["ip"] = Network.player.ipAddress, ["port"] = Network.player.port.ToString() };
+			Queue(HttpMethod.Post, "/master/register", new Dictionary<string, string>(registered) { ["gameType"] = gameType, ["gameName"] = gameName, ["comment"] = comment ?? "" });
 		}
 
 		public static void UnregisterHost()
 		{
-			if (registered == null) return;
-			Queue(HttpMethod.Post, "/master/unregister", new Dictionary<string, string> { ["ip"] = registered[0], ["port"] = registered[1] });
+			if (registered != null) Queue(HttpMethod.Post, "/master/unregister", registered);
 			registered = null;
 		}
 
-		public static void RequestHostList(string gameType)
-		{
+		public static void RequestHostList(string gameType) =>
 			Queue(HttpMethod.Get, "/master/list?gameType=" + Uri.EscapeDataString(gameType), null, body => hosts =
 				body.Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(line => line.Split('|', 4)).Where(f => f.Length == 4)
 					.Select(f => new HostData { gameName = f[0], ip = new[] { f[1] }, port = int.Parse(f[2]), comment = f[3] }).ToArray());
-		}
 
 		public static HostData[] PollHostList() => hosts;
 		public static void ClearHostList() => hosts = new HostData[0];
