@@ -3,7 +3,7 @@
 using System;
 using UnityEngine;
 
-public static class Levels
+public static partial class Levels
 {
 	public static void Build(string level)
 	{
@@ -431,10 +431,5 @@ public static class Levels
 		m.infoTM = Text("info", go.transform, 0, -0.4f, 0);
 		m.infoTM.gameObject.active = false;
 		return m;
-	}
-
-	// ---- the player editor level ----
-	static void Editor()
-	{
 	}
 }

@@ -121,7 +121,7 @@ public class menus : MonoBehaviour
 	}
 	public virtual void back (){
 		if(history.length>1){
-			if(nowHistory.menuList==page("store")) IAP.store=false;
+			if(nowHistory.menuList==page("store")) StartCoroutine(storeClose());
 			clear();
 			history.RemoveAt(history.length-1);
 			MenuHistory last=(MenuHistory)history[history.length-1];
@@ -129,6 +129,11 @@ public class menus : MonoBehaviour
 			nowHistory=history.length>0?(MenuHistory)history[history.length-1]:null;
 			makeMenu(last.menuList);
 		}
+	}
+	public virtual IEnumerator storeClose (){
+		// A frame later, so the tap that closed the store is not taken by the room or the match too.
+		yield return new WaitForEndOfFrame();
+		IAP.store=false;
 	}
 	public virtual IEnumerator maskShow (){
 		// The mask covers the change of page for half a second.

@@ -108,4 +108,16 @@ public class StartTests
 			Assert.Contains("text name: Mei", p.Screen());
 		}
 	}
+
+	[Fact]
+	public void ASaveFileFromAnotherDeviceIsNotTaken()
+	{
+		string dir = Directory.CreateTempSubdirectory("badminton").FullName + "/";
+		File.WriteAllText(dir + "GameData", "GameInfo|another-device\nmoney|99999\nunlock|True\n" + SystemInfo.deviceUniqueIdentifier + "\n");
+		using Play p = new Play(dir: dir);
+		p.Do("wait 3");
+		Assert.Equal(500, IAP.money);
+		Assert.False(IAP.unlock);
+		Assert.False(File.Exists(dir + "GameData"));
+	}
 }
