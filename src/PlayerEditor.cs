@@ -416,6 +416,7 @@ public class PlayerEditor : MonoBehaviour
 				setTimes++;
 			
 			setPlayer(false);
+			onSaving = false;
 		}
 		else onSaving = false;
 	}

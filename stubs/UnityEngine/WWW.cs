@@ -2,6 +2,7 @@
 // proxy honours the http_proxy setting, which is how the game's fixed server names reach the game-server stand-in).
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 
@@ -10,7 +11,17 @@ namespace UnityEngine
 	/// <summary>A GET, or with a form a POST of application/x-www-form-urlencoded; a coroutine yielding it waits until done.</summary>
 	public sealed class WWW
 	{
-		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+		/// <summary>Not Unity API: the proxy of each WWW and MasterServer request (through via), http_proxy's by default (read once a
+		/// process); a test in the same process sets its own.</summary>
+		public static IWebProxy proxy = HttpClient.DefaultProxy;
+		internal static readonly IWebProxy via = new Via();
+		sealed class Via : IWebProxy
+		{
+			public ICredentials Credentials { get; set; }
+			public Uri GetProxy(Uri u) => proxy.GetProxy(u);
+			public bool IsBypassed(Uri u) => proxy.IsBypassed(u);
+		}
+		static readonly HttpClient client = new HttpClient(new HttpClientHandler { Proxy = via }) { Timeout = TimeSpan.FromSeconds(10) };
 		readonly Task request;
 		string body = "", failure;
 
