@@ -80,7 +80,7 @@ public static partial class Levels
 		sc.radius = 0.08f;
 		Rigidbody rb = Add<Rigidbody>(b);
 		rb.isKinematic = true;
-		rb.drag = 0.9f;
+		rb.drag = 1.5f;
 		balls bs = Add<balls>(b);
 		bs.trail = Add<TrailRenderer>(b);
 		bs.shadow = Obj("shadow", ball.transform, 0, 0, 0).transform;
@@ -283,7 +283,8 @@ public static partial class Levels
 		gameLogic logic = Add<gameLogic>(court);
 		logic.ribbonObj = Prefab(Obj("ribbon", null, 0, 0, 0));
 		Look(logic.ribbonObj);
-		// Each half: the front service area and the two back areas, 6.1 wide and 6.7 deep, their tops at y = 0.
+		// Each half: the front service area and the two back areas, 6.1 wide and 6.7 deep, their tops at y = 0. The
+		// grounds are deep, so the ray from below a landing meets them before the trigger around the AI.
 		foreach (int side in new[] { -1, 1 })
 		{
 			GameObject area = Obj(side < 0 ? "_Area1" : "_Area2", ct, 0, 0, 0);
@@ -292,8 +293,8 @@ public static partial class Levels
 			Ground("Back_L", area.transform, side * 1.525f, side * 4.34f, 3.05f, 4.72f, "Area");
 		}
 		GameObject zone = Ground("OutZone", ct, 0, 0, 60, 60, "OutZone");
-		((BoxCollider)zone.collider).center = new Vector3(0, -0.51f, 0);
-		((BoxCollider)zone.collider).size = new Vector3(60, 1, 60);
+		((BoxCollider)zone.collider).center = new Vector3(0, -3.51f, 0);
+		((BoxCollider)zone.collider).size = new Vector3(60, 7, 60);
 		GameObject net = Obj("Net", ct, 0, 0, 0, 0, "Net");
 		Look(net);
 		Box(net, 6.7f, 1.55f, 0.8f, 0, 0.775f, 0, true);
@@ -304,7 +305,7 @@ public static partial class Levels
 	{
 		GameObject g = Obj(name, parent, x, 0, z, 11, tag);
 		Look(g);
-		Box(g, w, 2, d, 0, -1, 0);
+		Box(g, w, 8, d, 0, -4, 0);
 		return g;
 	}
 

@@ -182,6 +182,7 @@ public class menus : MonoBehaviour
 		maskHide();
 		hideAllHelp();
 		challengeShow(false);
+		data.Game.sys.display_Info(null);
 		data.Game.sys.musicFadeOut(true);
 		data.Game.menuG.gameObject.SetActiveRecursively(false);
 		data.Game.manager.makeStage(1);

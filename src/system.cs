@@ -90,7 +90,7 @@ public class system : MonoBehaviour
  
  void OnApplicationPause()
  {
-  if(!data.Game.pause && data.Game.mode == state.single && data.Game.logic)
+  if(!data.Game.pause && (data.Game.mode == state.single || data.Game.mode == state.challenge) && data.Game.logic)
   {
    data.Game.logic.StartCoroutine(data.Game.logic._game_Pause(true));
    data.Game.menu.makeMenu(data.Game.menu.list[7]);
