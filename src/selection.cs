@@ -678,13 +678,13 @@ public class selection : MonoBehaviour
         lastPlayer=null;
         GameObject qk= null;
         int mode= data.Game.mode;
-        if (mode == state.wifi){
+        if (mode == state.wifi || mode == state.bluetooth){
             qk= finding;
         }else if (mode == state.local){
             qk= localPort;
         }
-        // The placeholder prefab is swapped only when the mode needs a different one; in other
-        // modes qk stays null and this line needs a model in that slot.
+        // The placeholder prefab is swapped only when the mode needs a different one; bluetooth
+        // searches with the wifi one.
         if (PG[1].player[0] && PG[1].player[0].name != qk.name){
             Destroy(PG[1].player[0].gameObject);
         }

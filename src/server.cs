@@ -78,9 +78,12 @@ public class server : MonoBehaviour
 				MasterServer.RequestHostList(gameType);
 			}
 		}
-		bool on = Network.connections.Length != 0 || GameKitManager.connectedPeers.Count != 0;
-		if(on && !linked) StartCoroutine(sendPlayerInfo());
-		linked = on;
+		if(online() && !linked) StartCoroutine(sendPlayerInfo());
+		linked = online();
+	}
+
+	public virtual bool online (){
+		return Network.connections.Length != 0 || GameKitManager.connectedPeers.Count != 0;
 	}
 
 	void OnConnectedToServer (){ connecting = false; }
@@ -144,7 +147,7 @@ public class server : MonoBehaviour
 	}
 
 	public virtual IEnumerator gameStart (){
-		if(linked){
+		if(online()){
 			meStart = true;
 			data.Game.selection.StartCoroutine(data.Game.selection._showReady(true));
 			send("start", string.Empty);

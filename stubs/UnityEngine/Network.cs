@@ -273,10 +273,13 @@ namespace UnityEngine
 	{
 		public static string ipAddress = "127.0.0.1";
 		public static int port = 23466;
-		static readonly HttpClient http = new HttpClient();
+		static readonly HttpClient http = new HttpClient(new HttpClientHandler { Proxy = WWW.via });
 		static Task chain = Task.CompletedTask;   // requests go out in call order
 		static volatile HostData[] hosts = new HostData[0];
 		static Dictionary<string, string> registered;   // ip, port of our room
+
+		// the room goes off the list when the game ends, as when a host drops its link to the master server
+		static MasterServer() { AppDomain.CurrentDomain.ProcessExit += (s, e) => { UnregisterHost(); chain.ContinueWith(_ => { }).Wait(2000); }; }
 
 		static void Queue(HttpMethod method, string path, Dictionary<string, string> form, Action<string> done = null)
 		{
