@@ -27,6 +27,8 @@ public class server : MonoBehaviour
 		GameKitBinding.disconnect();
 		meStart = otherStart = meReady = otherReady = portSet = hosting = connecting = linked = listAsked = false;
 		joined = -1;
+		// Until the other game's player arrives, the opponent's place holds the last one chosen.
+		data.player._agent(1, data.player.id[1]);
 		int mode = data.Game.mode;
 		enabled = mode == state.wifi || mode == state.local || mode == state.bluetooth;
 	}
