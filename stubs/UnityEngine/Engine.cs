@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's player loop, and the hooks (not Unity API) through which the start program and
-// the other stand-ins drive it: build levels, register assets, feed input, run frames. See notes/engine-hooks.md.
+// the other stand-ins drive it: build levels, register assets, feed input, run frames.
 using System;
 using System.Collections;
 using System.Collections.Generic;
