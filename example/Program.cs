@@ -113,7 +113,7 @@ public static class Program
 		bool bestTappable = false;
 		foreach (Transform t in UnityEngine.Object.FindObjectsOfType(typeof(Transform)))
 		{
-			if (t.name != last || GameObject.Find(Path(t)) == null) continue;
+			if (t.name != last) continue;
 			if (name.Contains('/') && !Path(t).EndsWith(name)) continue;
 			bool tappable = t.collider != null && t.collider.enabled;
 			float z = cam.WorldToScreenPoint(t.position).z;
