@@ -225,7 +225,7 @@ public class menus : MonoBehaviour
 		yield break;
 	}
 	public virtual void shareFriend (){
-		MailApp.compose(data.Game.Emails,"3D Badminton II","Play badminton with me: "+IAP.urlAPK);
+		MailApp.compose(data.Game.Emails,"Badminton","Play badminton with me: "+IAP.urlAPK);
 		data.Game.Shared=true;
 		data.Game.sys.StartCoroutine(data.Game.sys.save());
 		Transform share=transform.Find("share");
