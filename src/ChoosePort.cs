@@ -11,15 +11,21 @@ public class ChoosePort : MonoBehaviour
 	private bool canTouch;
 	private Vector2 touchFirst, touchNow;
 	/// <summary>
-	/// Tap threshold is 5% of screen height, taken once when the component is created.
+	/// Tap threshold is 5% of screen height, taken once when the component starts.
 	/// </summary>
-	private float touchMin = Screen.height * 0.05f;
+	private float touchMin;
 	private int keepNowID;
 	/// <summary>
 	/// Scales drag distance to a 320-pixel-high screen, so the same swipe changes the ID equally on
 	/// any resolution.
 	/// </summary>
-	private float moveFix = 320f/Screen.height;
+	private float moveFix;
+
+	void Start()
+	{
+		touchMin = Screen.height * 0.05f;
+		moveFix = 320f/Screen.height;
+	}
 
 	public virtual void reset()
 	{

@@ -18,7 +18,7 @@ public class PlayerEditor : MonoBehaviour
 	RaycastHit hit;
 	
 	Vector2 firstTouch, lastTouch;
-	float touchMin = Mathf.Min(Screen.width,Screen.height) * 0.1f;
+	float touchMin;
 	
 	string firstTouchName;
 	float buttonTime;
@@ -50,6 +50,7 @@ public class PlayerEditor : MonoBehaviour
 	}
 	
 	public void Start(){
+		touchMin = Mathf.Min(Screen.width,Screen.height) * 0.1f;
 		skillBarG.SetActiveRecursively(false);
 		setTimes = 0;
 		findAllResource();
@@ -223,7 +224,7 @@ public class PlayerEditor : MonoBehaviour
 		TouchScreenKeyboard keyboard = TouchScreenKeyboard.Open(choosePlayerInfo.price.ToString("F0"),TouchScreenKeyboardType.NumberPad);
 		while(!keyboard.done)
 			yield return null;
-		choosePlayerInfo.price = int.Parse("0"+(keyboard.text));
+		choosePlayerInfo.price = int.TryParse("0"+(keyboard.text), out int price) ? price : choosePlayerInfo.price;
 		setPlayer();
 	}
 

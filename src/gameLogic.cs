@@ -13,7 +13,7 @@ public class gameLogic : MonoBehaviour
 
 	private Vector2 touchMenu;//点击菜单按钮 - 决定用
 	private Vector2 touchFirst;
-	private float touchMin = Screen.height * 0.05f;
+	private float touchMin;
 	private bool haveTouchBall;
 	private float firstMoveTime;
 	private float firstTouchTime;//手指遮挡住视线需要后退的时间
@@ -37,12 +37,14 @@ public class gameLogic : MonoBehaviour
 	private float showPlayerTime;
 	public GameObject ribbonObj;
 	
-	private float ballHitFix = 0.22f * Screen.height;//击球偏差值
+	private float ballHitFix;//击球偏差值
 	private float touchBallTime;//击球后触碰无效的时间
 	private float touchFixTime = 0.08f;//X秒内视为无效触碰
 
 	void Start()
 	{
+		touchMin = Screen.height * 0.05f;
+		ballHitFix = 0.22f * Screen.height;
 		data.Game.logic = this;
 		data.player.screne = data.Game.manager.makeScene (transform);
 		checkBase ();
@@ -522,7 +524,7 @@ public class gameLogic : MonoBehaviour
 		{
 			IAP.bluetooth++;
 			GameCenter.reportScore(IAP.bluetooth, "Badminton2_bluetooth");
-			yield return new WaitForSeconds (data.Game.sys.roundMessage ("You got 1 Bluetooth Medal." + tmp));
+			yield return new WaitForSeconds (data.Game.sys.roundMessage ("You got 1 Bluetooth Medal."));
 		}
 		if (mode == state.bluetooth || mode == state.wifi || mode == state.local)
 		{
@@ -729,7 +731,7 @@ public class gameLogic : MonoBehaviour
 	public bool isOutStage()
 	{
 		data.badminton.outStageX = ballTrans.position.x * ballTrans.rigidbody.velocity.x >= 0 ? 
-			Mathf.Abs(ballTrans.position.x) > data.badminton.areaSize.x : true;
+			Mathf.Abs(ballTrans.position.x) > data.badminton.areaSize.x : false;
 		data.badminton.outStageZ = Mathf.Abs(ballTrans.position.z) > data.badminton.areaSize.y;
 		return data.badminton.outStageX || data.badminton.outStageZ;
 	}

@@ -22,10 +22,8 @@ public class menus : MonoBehaviour
 	float touchMin;
 	float maskTime;
 	float tipsTime;
-	public menus(){
-		touchMin=Screen.height*0.05f;
-	}
 	public virtual IEnumerator Start (){
+		touchMin=Screen.height*0.05f;
 		// Waits a frame so that system.Start has set the shared data.
 		yield return new WaitForEndOfFrame();
 		data.Game.manager.makeStage(0);

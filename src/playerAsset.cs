@@ -46,7 +46,8 @@ public class playerAsset {
 		string info;
 		while (true) {
 		all = new Array();
-		info = ((TextAsset)Resources.Load(path, typeof(TextAsset))).text;
+		// The roster the editor saved on this device, else the one the game ships with.
+		info = FileUtilities.FileExists(data.Game.playerSkillPath) ? ToolBox.read(data.Game.playerSkillPath, "\"名称\"") : ((TextAsset)Resources.Load(path, typeof(TextAsset))).text;
 			if (!_isGood(info)) FileUtilities.DeleteFile (data.Game.playerSkillPath);
 			else break;
 		}
@@ -71,7 +72,7 @@ public class playerAsset {
 	
 	/******** custom ********/
 	public virtual bool _isGood (string info) {
-		return info.Substring(0, 4) == "\"名称\"";
+		return info.StartsWith("\"名称\"", System.StringComparison.Ordinal);
 	}
 	public virtual void _upDate (Array allPlayers) {
 		list =  allPlayers.ToBuiltin(typeof(playerSetting)) as playerSetting[];

@@ -12,11 +12,9 @@ public class quitGame : MonoBehaviour
 	float touchMin;
 	public GameObject mask;
 	public GameObject challenge;
-	public quitGame(){
+	public virtual IEnumerator Start (){
 		// Presses that move less than 5% of the screen height count as taps; drags are ignored.
 		touchMin=Screen.height*0.05f;
-	}
-	public virtual IEnumerator Start (){
 		yield return typeof(WaitForEndOfFrame);
 		data.Game.sys.SetTexture(quitInfo,1,"quitGame/"+quitInfo.materials[1].mainTexture.name);
 		data.Game.sys.SetTexture(quitYes,0,"quitGame/"+quitYes.materials[0].mainTexture.name);

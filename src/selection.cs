@@ -45,11 +45,11 @@ public class selection : MonoBehaviour
     float setPlayerTime;
     public playerInfo lastPlayer;
     public selection(){
-        touchFix= 1f/Screen.height;
-        moveFix= 1080f/Screen.height;
         moveMax= 0.1f;
     }
     public virtual void  Start (){
+        touchFix= 1f/Screen.height;
+        moveFix= 1080f/Screen.height;
         data.Game.server.allReset();
         data.Game.selection = this;
         cam= data.player.camera;
@@ -644,7 +644,7 @@ public class selection : MonoBehaviour
                     scoreShow();
                     if (UnityEngine.Network.connections.Length != 0 || GameKitManager.connectedPeers.Count != 0){
                         if (data.Game.server.enabled){
-                            StartCoroutine(_setPlayerInfo(data.player.agent[1].opponent));
+                            _sendPlayerInfo();
                         }
                     }
                 }

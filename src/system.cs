@@ -48,17 +48,14 @@ public class system : MonoBehaviour
   
   if(FileUtilities.FileExists(data.Game.savePath))
   {
-   string txt = string.Empty;
+   string txt = ToolBox.read(data.Game.savePath,IAP.sysId);
+   yield return new WaitForEndOfFrame();
    
-   while(string.IsNullOrEmpty(txt) || txt.Replace(IAP.sysId,string.Empty).Length == txt.Length)
-   {
-    txt = ToolBox.read(data.Game.savePath,IAP.sysId);
-    yield return new WaitForEndOfFrame();
-    
-    Do.echo("Load file > "+ txt.Length);
-   }
+   Do.echo("Load file > "+ txt.Length);
    
-   GameData.readPlayerData(txt);
+   // A save without this device's id (corrupt, or from another device) is not taken.
+   if(txt.Replace(IAP.sysId,string.Empty).Length == txt.Length) GameData.wrongData();
+   else GameData.readPlayerData(txt);
   }
   else GameData.wrongData();
   

@@ -29,6 +29,18 @@ public class DataTests
 	}
 
 	[Fact]
+	public void TheRosterTheEditorSavedIsTakenAndABadOneGivesWayToTheShippedOne()
+	{
+		using Play p = new Play();
+		string shipped = ((TextAsset)Resources.Load("Players/PlayerSkill", typeof(TextAsset))).text;
+		FileUtilities.WriteFile(data.Game.playerSkillPath, shipped.Replace("\"Ken\"", "\"Kenny\""), IAP.coding);
+		Assert.Equal("Kenny", new playerAsset("Players/PlayerSkill").list[0].name);
+		File.WriteAllText(data.Game.playerSkillPath, "x");
+		Assert.Equal("Ken", new playerAsset("Players/PlayerSkill").list[0].name);
+		Assert.False(File.Exists(data.Game.playerSkillPath));
+	}
+
+	[Fact]
 	public void ProgressSavedByGameDataReadsBackTheSame()
 	{
 		using Play p = new Play();

@@ -110,14 +110,25 @@ public class StartTests
 	}
 
 	[Fact]
-	public void ASaveFileFromAnotherDeviceIsNotTaken()
+	public void ASaveFileFromAnotherDeviceOrWithoutThisDevicesIdIsNotTaken()
 	{
 		string dir = Directory.CreateTempSubdirectory("badminton").FullName + "/";
 		File.WriteAllText(dir + "GameData", "GameInfo|another-device\nmoney|99999\nunlock|True\n" + SystemInfo.deviceUniqueIdentifier + "\n");
-		using Play p = new Play(dir: dir);
-		p.Do("wait 3");
-		Assert.Equal(500, IAP.money);
-		Assert.False(IAP.unlock);
-		Assert.False(File.Exists(dir + "GameData"));
+		using (Play p = new Play(dir: dir))
+		{
+			p.Do("wait 3");
+			Assert.Equal(500, IAP.money);
+			Assert.False(IAP.unlock);
+			Assert.False(File.Exists(dir + "GameData"));
+		}
+		// A corrupt save: the boot goes on as for a new player.
+		File.WriteAllText(dir + "GameData", "money|99999\nunlock|True\n");
+		using (Play p = new Play(dir: dir))
+		{
+			p.Do("wait 3");
+			Assert.Equal(500, IAP.money);
+			Assert.False(IAP.unlock);
+			Assert.True(AdMobAndroid.bannerShown);
+		}
 	}
 }
