@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
-using Boo.Lang.Runtime;
 using UnityEngine;
-using UnityScript.Lang;
 
 [Serializable]
 public class manager : MonoBehaviour
@@ -30,17 +28,17 @@ public manager() { nowSID = 888; }
         data.Game.sys.StartCoroutine_Auto(data.Game.sys.save());
     }
 
-    public virtual void makeStage(object id)
+    public virtual void makeStage(int id)
     {
         Transform a;
         // 888 means no stage yet, so the first call always builds one; asking for the current id
         // again only moves the camera.
-        if (!RuntimeServices.EqualityOperator(nowSID, id))
+        if (nowSID != id)
         {
-            nowSID = RuntimeServices.UnboxInt32(id);
+            nowSID = id;
             UnityEngine.Object.Destroy(data.player.stage);
-            data.player.stage = (GameObject)UnityEngine.Object.Instantiate(stages[RuntimeServices.UnboxInt32(id)]);
-            data.player.stage.name = stages[RuntimeServices.UnboxInt32(id)].name;
+            data.player.stage = (GameObject)UnityEngine.Object.Instantiate(stages[id]);
+            data.player.stage.name = stages[id].name;
         }
         // Each stage prefab needs a child named "cam", or the camera lines that follow fail.
         a = data.player.stage.transform.Find("cam");
@@ -52,7 +50,7 @@ public manager() { nowSID = 888; }
     {
         // Random.Range with ints excludes the upper bound, so any scenes index can come up; an
         // empty array gives no valid index.
-        newScene = ((GameObject)UnityEngine.Object.Instantiate(scenes[UnityEngine.Random.Range(0, UnityScript.Lang.Extensions.get_length((System.Array)scenes))])).transform;
+        newScene = ((GameObject)UnityEngine.Object.Instantiate(scenes[UnityEngine.Random.Range(0, scenes.Length)])).transform;
         newScene.parent = trans;
         newScene.localPosition = newScene.localEulerAngles = Vector3.zero;
         return newScene;

@@ -1,5 +1,5 @@
 // Stand-in for the UnityScript runtime pieces that the converted scripts call (UnityScript.Lang.Array, the
-// dynamic array of UnityScript, and UnityScript.Lang.Extensions): a list of objects.
+// dynamic array of UnityScript): a list of objects.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -32,10 +32,5 @@ namespace UnityScript.Lang
 			foreach (object v in values) a.items.Add(v);
 			return a;
 		}
-	}
-
-	public static class Extensions
-	{
-		public static int get_length(System.Array a) { return a.Length; }
 	}
 }
