@@ -22,8 +22,6 @@ public MenuList() { process = 888; }
 [Serializable]
 public class Menus
 {
-public Menus() { }
-
     public string name;
 
     public Material mat;

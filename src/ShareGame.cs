@@ -24,7 +24,4 @@ public class ShareGame: UnityEngine.MonoBehaviour {
 		
 	}
 	
-	public virtual void Main() {
-	}
-	
 }

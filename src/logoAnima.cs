@@ -4,8 +4,6 @@ using UnityEngine;
 [Serializable]
 public class logoAnima : MonoBehaviour
 {
-public logoAnima() { }
-
     public float time;
 
     public Transform logoT;
@@ -32,9 +30,5 @@ public logoAnima() { }
         y = logoT.localEulerAngles;
         y.z = x;
         logoT.localEulerAngles = y;
-    }
-
-    public virtual void Main()
-    {
     }
 }

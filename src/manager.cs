@@ -5,13 +5,11 @@ using UnityEngine;
 [Serializable]
 public class manager : MonoBehaviour
 {
-public manager() { nowSID = 888; }
-
     public GameObject[] scenes;
 
     public GameObject[] stages;
 
-    private int nowSID;
+    private int nowSID = 888;
 
     public Transform newScene;
 
@@ -83,9 +81,5 @@ public manager() { nowSID = 888; }
         else
             a = 0;
         return a;
-    }
-
-    public virtual void Main()
-    {
     }
 }

@@ -4,8 +4,6 @@ using UnityEngine;
 [Serializable]
 public class matSet
 {
-public matSet() { }
-
     /// <summary>
     /// Texture scale and shift pair for a material.
     /// </summary>

@@ -509,8 +509,6 @@ public class data : MonoBehaviour {
 	//player maxMate npcmate
 	[System.NonSerialized]
 	public static badmintonINI badminton=new badmintonINI();
-	
-	public virtual void Main(){}
 }
 [System.Serializable]
 public class state : MonoBehaviour {
@@ -554,6 +552,4 @@ public class state : MonoBehaviour {
 	public static int playerB = 10; //朋友選人
 	[System.NonSerialized]
 	public static int allReady = 11;//所有角色都OK了
-
-	public virtual void Main(){}
 }

@@ -24,7 +24,7 @@ public class selection : MonoBehaviour
     public Renderer[] languageButtons;
     float touchFix;
     float moveFix;
-    float moveMax;
+    float moveMax= 0.1f;
     float buttonTime;
     float moneyChangeTime;
     public upgrade upgradeS;
@@ -43,9 +43,6 @@ public class selection : MonoBehaviour
     public GameObject cup;
     float setPlayerTime;
     public playerInfo lastPlayer;
-    public selection(){
-        moveMax= 0.1f;
-    }
     public virtual void  Start (){
         touchFix= 1f/Screen.height;
         moveFix= 1080f/Screen.height;
@@ -859,7 +856,5 @@ public class selection : MonoBehaviour
         if (PG[1].player[1]){
             Destroy(PG[1].player[1].gameObject);
         }
-    }
-    public virtual void  Main (  ){
     }
 }
