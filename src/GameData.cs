@@ -10,8 +10,7 @@ using UnityEngine;
 			/**** Game top ****/
 			data.player.totalTime += Time.time - timer;
 			timer = Time.time;
-			string fileInfo;
-			fileInfo = null;
+			string fileInfo = null;
 			fileInfo += "userName|" + data.Game.SysName + "\n";
 			fileInfo += "money|" + IAP.money + "\n";
 			fileInfo += "playTime|" + data.player.playTime.ToString("F2") + "\n";

@@ -205,7 +205,7 @@ public class PlayerEditor : MonoBehaviour
 	}
 	
 	public void addNewPlayer(){
-		JSArray list = (JSArray)(System.Array)data.playerAsset.list;
+		JSArray list = data.playerAsset.list;
 		list.Push(new playerSetting(choosePlayerID));
 		data.playerAsset._upDate(list);
 		allPlayerInfo = data.playerAsset.list;
@@ -275,14 +275,12 @@ public class PlayerEditor : MonoBehaviour
 					skillNameTM[1].text="NPC Drop Area Y: "+choosePlayerInfo.skill.dropArea.y.ToString("F2");
 					break;
 			}
-			float posValue = Mathf.Lerp(-1, 1, pos[0]);
 			Vector3 pointPos = skillPointT[0].localPosition;
-			pointPos.x = posValue;
+			pointPos.x = Mathf.Lerp(-1, 1, pos[0]);
 			skillPointT[0].localPosition = pointPos;
 			
-			float posValue2 = Mathf.Lerp(-1, 1, pos[1]);
 			Vector3 pointPos2 = skillPointT[1].localPosition;
-			pointPos2.x = posValue2;
+			pointPos2.x = Mathf.Lerp(-1, 1, pos[1]);
 			skillPointT[1].localPosition = pointPos2;
 		}
 		else nowChoose=null;
@@ -320,14 +318,12 @@ public class PlayerEditor : MonoBehaviour
 				if(point==0)pos2[0] = pos2[0]>=pos2[1]?pos2[1]:pos2[0];
 				else pos2[1] = pos2[1]<=pos2[0]?pos2[0]:pos2[1];
 				
-				float posValue2 = pos2[0];
 				Vector3 pointPos2 = skillPointT[0].localPosition;
-				pointPos2.x = posValue2;
+				pointPos2.x = pos2[0];
 				skillPointT[0].localPosition = pointPos2;
 				
-				float posValue3 = pos2[1];
 				Vector3 pointPos3 = skillPointT[1].localPosition;
-				pointPos3.x = posValue3;
+				pointPos3.x = pos2[1];
 				skillPointT[1].localPosition = pointPos3;
 				break;
 		}
@@ -451,23 +447,20 @@ public class PlayerEditor : MonoBehaviour
 	
 	public void setPlayer(bool timesAdd){
 		if(timesAdd)setTimes++;
-		saveG.active = setTimes==0?false:true;
+		saveG.active = setTimes!=0;
 		nameTM.text = choosePlayerID+1 + ":" + choosePlayerInfo.name;
 		priceTM.text = "$"+choosePlayerInfo.price;
 		
-		int c = choosePlayerInfo.male?0:180;
 		Vector3 maleR = maleT.localEulerAngles;
-		maleR.y = c;
+		maleR.y = choosePlayerInfo.male?0:180;
 		maleT.localEulerAngles = maleR;
 
-		int b = choosePlayerInfo.locked?0:180;
 		Vector3 lockR = lockerT.localEulerAngles;
-		lockR.y = b;
+		lockR.y = choosePlayerInfo.locked?0:180;
 		lockerT.localEulerAngles = lockR;
 		
-		int a = isModel?0:180;
 		Vector3 modR = modOrMatT.localEulerAngles;
-		modR.y = a;
+		modR.y = isModel?0:180;
 		modOrMatT.localEulerAngles = modR;
 	}
 	
@@ -523,10 +516,10 @@ public class PlayerEditor : MonoBehaviour
 		string nameNow = choosePlayerInfo.mod[modID].name;
 		switch(modID)
 		{
-			case 0:oneGroup=(JSArray)(System.Array)faceMod;break;
-			case 1:oneGroup=(JSArray)(System.Array)hairMod;break;
-			case 2:oneGroup=(JSArray)(System.Array)hatMod;break;
-			case 3:oneGroup=(JSArray)(System.Array)bodyMod;break;
+			case 0:oneGroup=faceMod;break;
+			case 1:oneGroup=hairMod;break;
+			case 2:oneGroup=hatMod;break;
+			case 3:oneGroup=bodyMod;break;
 		}
 		if(oneGroup.length>1)
 		{
@@ -549,10 +542,10 @@ public class PlayerEditor : MonoBehaviour
 		string nameNow = choosePlayerInfo.mat[matID].name;
 		switch(matID)
 		{
-			case 0:oneGroup=(JSArray)(System.Array)faceMat;break;
-			case 1:oneGroup=(JSArray)(System.Array)hairMat;break;
-			case 2:oneGroup=(JSArray)(System.Array)hatMat;break;
-			case 3:oneGroup=(JSArray)(System.Array)bodyMat;break;
+			case 0:oneGroup=faceMat;break;
+			case 1:oneGroup=hairMat;break;
+			case 2:oneGroup=hatMat;break;
+			case 3:oneGroup=bodyMat;break;
 		}
 		if(oneGroup.length>1)
 		{

@@ -12,7 +12,7 @@ public class ShareGame: UnityEngine.MonoBehaviour {
 	
 	public virtual System.Collections.IEnumerator buttonIndex(string post) {
 		// Waits one second before acting; only post "0" opens sharing.
-		yield return new UnityEngine.WaitForSeconds((float)(1));
+		yield return new UnityEngine.WaitForSeconds(1);
 		switch (post) {
 			case "0":
 				data.Game.menu.shareFriend();

@@ -357,7 +357,7 @@ public class balls : MonoBehaviour
 
 		if( keepTime==ballResetTime )
 		{
-			data.badminton.myTurns = ( data.badminton.whoGetScore>=0 ) ? true : false ;	//	重設發球權
+			data.badminton.myTurns = data.badminton.whoGetScore>=0;	//	重設發球權
 			// shootTimes at timesMax for the opponent's serve keeps the dust effect from starting.
 			data.badminton.shootTimes = ( data.badminton.whoGetScore>=0 ) ? 0 : state.timesMax ;	//	決定是否產生灰塵
 			

@@ -113,12 +113,12 @@ public class gameLogic : MonoBehaviour
 			SphereCollider sphereC = (SphereCollider)col.AddComponent (typeof(SphereCollider));
 			// The trigger radius is the reach scaled by the model height, so a taller character
 			// does not get a larger reach.
-			sphereC.radius = 1 * ps.setting.skill.canGetHeight / ps.setting.skill.height;
+			sphereC.radius = ps.setting.skill.canGetHeight / ps.setting.skill.height;
 			sphereC.center = new Vector3 (0.0f, 0.68f, 0.0f);
 			sphereC.isTrigger = true;
 
 			//添加AI
-			data.Game.AI = (AI)(ps.root.gameObject).AddComponent (typeof(AI));
+			data.Game.AI = (AI)ps.root.gameObject.AddComponent (typeof(AI));
 			data.Game.AI.sweat = ((GameObject)Instantiate(Resources.Load("Players/sweat",typeof(GameObject)))).GetComponent(typeof(ParticleSystem)) as ParticleSystem;
 			data.Game.AI.sweat.transform.parent = ps.model;
 			data.Game.AI.sweat.transform.localPosition = new Vector3 (0, 1, 0.5f);
@@ -321,7 +321,7 @@ public class gameLogic : MonoBehaviour
 			}
 			else
 			{
-				Vector3 speed = (Vector3)(direction / deTime);
+				Vector3 speed = direction / deTime;
 				float speedLen = speed.magnitude;
 				// Clamps the swipe length to 1, so huge swipes don't scale the power further.
 				if (absDet > 1) {
@@ -706,7 +706,7 @@ public class gameLogic : MonoBehaviour
 
 	public void show_Ribbon()
 	{
-		GameObject newRibbon = (GameObject)Instantiate (ribbonObj, new Vector3 (0, 6, 0), Quaternion.identity);
+		Instantiate (ribbonObj, new Vector3 (0, 6, 0), Quaternion.identity);
 	}
 
 	//-------------------------------------------------------------------------
@@ -715,7 +715,7 @@ public class gameLogic : MonoBehaviour
 		// Every check pushes touchBallTime forward, so _key_Move can only shoot 0.08 s after the
 		// last contact test.
 		touchBallTime = Time.time + touchFixTime;
-		Vector2 ballPos = (Vector2)data.player.camera.WorldToScreenPoint (ballTrans.position);
+		Vector2 ballPos = data.player.camera.WorldToScreenPoint (ballTrans.position);
 		bool re = Vector2.Distance ((S+E) * 0.5f, ballPos) < ballHitFix;
 		// A tap (start equals end) counts only if the ball is also within reach. A swipe only
 		// needs the midpoint of the stroke within 22% of the screen height of the ball on screen.

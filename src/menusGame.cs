@@ -170,22 +170,19 @@ public class menusGame : MonoBehaviour
 			powKeep=Mathf.Lerp(powKeep,pow,time);
 			staKeep=Mathf.Lerp(staKeep,sta,time);
 			// Power 0 maps to x = -0.026 and 1 to +0.026; stamina runs the other way.
-			float p=Mathf.Lerp(-.026f,.026f,powKeep);
 			Vector3 pos=powerBar[0].localPosition;
-			pos.x=p;
+			pos.x=Mathf.Lerp(-.026f,.026f,powKeep);
 			powerBar[0].localPosition=pos;
-			float s=Mathf.Lerp(.026f,-.026f,staKeep);
 			pos=powerBar[1].localPosition;
-			pos.x=s;
+			pos.x=Mathf.Lerp(.026f,-.026f,staKeep);
 			powerBar[1].localPosition=pos;
 			yield return typeof(WaitForFixedUpdate);
 		}
 	}
 	public virtual void upStamina (float sta){
 		staKeep=sta;
-		float s=Mathf.Lerp(.026f,-.026f,sta);
 		Vector3 pos=powerBar[1].localPosition;
-		pos.x=s;
+		pos.x=Mathf.Lerp(.026f,-.026f,sta);
 		powerBar[1].localPosition=pos;
 	}
 	public virtual void racket_nowPos (Vector2 pos){
@@ -211,9 +208,8 @@ public class menusGame : MonoBehaviour
 			// A later call to gameMenuShow resets menuShowTime and stops this slide.
 			if(keepTime!=menuShowTime)yield break;
 			time+=Time.deltaTime*2;
-			float pz=Mathf.Lerp(start,end,time);
 			Vector3 pos=mainUI.localPosition;
-			pos.z=pz;
+			pos.z=Mathf.Lerp(start,end,time);
 			mainUI.localPosition=pos;
 			yield return typeof(WaitForFixedUpdate);
 		}

@@ -174,7 +174,7 @@ public class player {
 				challenge[i] = agent[0];
 				agent[0].isMe (i);
 			}
-			else challenge[i] = new playerState (i, (float)id[0]);
+			else challenge[i] = new playerState (i, id[0]);
 			// iconTrans must hold at least playerSum entries.
 			challenge[i].icon = iconTrans[i].renderer;
 		}
@@ -239,15 +239,15 @@ public class playerState {
 			name = setting.name;
 		}
 	}
-	public playerState(int inID, float makeID) {
+	public playerState(int inID, int makeID) {
 		opponent = new playerInfo();
 		// makeID is the index of the template in playerAsset.list. The fresh setting copies that
 		// template before newFace randomises it.
-		id = (int)makeID;
+		id = makeID;
 		ID = inID;
 		me = false;
 		live = true;//20131103
-		setting = new playerSetting((int)makeID);
+		setting = new playerSetting(makeID);
 		setting.newFace ();
 		name = data.playerAsset.getName (setting.male);
 	}
@@ -361,7 +361,7 @@ public class playerSetting {
 		var asset = data.playerAsset;
 		// Range(0,100) returns 0..99, and values up to 50 give female, so female comes up slightly
 		// more often (51 in 100).
-		male = Random.Range (0, 100) <= 50 ? false : true;
+		male = Random.Range (0, 100) > 50;
 		mod[3] = asset.bodyMod[Random.Range (0, asset.bodyMod.Length)];//身體
 		mod[2] = asset.hatMod[Random.Range (0, asset.hatMod.Length)];//帽子
 		mod[1] = asset.hairMod[Random.Range (0, asset.hairMod.Length)];//頭髮

@@ -53,13 +53,12 @@ public class selection : MonoBehaviour
         StartCoroutine(_check_Player_Information());
         readyR.gameObject.active= false;
         upgradeS.gameObject.SetActiveRecursively(false);
-        int x;
         foreach (Renderer selecte in  languageButtons){
             data.Game.sys.SetTexture(selecte,1,selecte.materials[1].name.Replace(" (Instance)",string.Empty));
             data.Game.sys.SetTexture(selecte,2,selecte.materials[2].name.Replace(" (Instance)",string.Empty));
         }
         data.Game.sys.SetTexture(stageNameR,1,data.Game.menu.chooseName);
-        for (x=1;x <4;x++){
+        for (int x=1;x <4;x++){
             data.Game.sys.SetTexture(playerInfoT.renderer,x,playerInfoT.renderer.materials[x].name.Replace(" (Instance)",string.Empty));
             data.Game.sys.SetTexture(this.skillBoard.gameObject.renderer,x,this.skillBoard.gameObject.renderer.materials[x].name.Replace(" (Instance)",string.Empty));
         }
@@ -179,7 +178,7 @@ public class selection : MonoBehaviour
         float keepTime= buttonTime;
         // buttonTime is the cancellation token: a newer jump or shake overwrites it and this loop
         // stops, then the scale is restored.
-        while (keepTime== buttonTime && time< 3.1415927f){
+        while (keepTime== buttonTime && time< Mathf.PI){
             time+=28*Time.deltaTime;
             // Sin over 0..pi rises and falls, so the button grows to 1.2x and returns to 1 in
             // about 0.11 seconds (28 rad/s).
@@ -195,11 +194,11 @@ public class selection : MonoBehaviour
         float time= 0;
         float keepX= trans.localPosition.x;
         float keepTime= buttonTime;
-        while (keepTime== buttonTime && time< 3.1415927f){
+        while (keepTime== buttonTime && time< Mathf.PI){
             time+=18*Time.deltaTime;
             // Two full oscillations of 0.2 units over pi/18 seconds; the loop ends by restoring
             // the saved x so repeated shakes do not drift.
-            trans.localPosition=new Vector3(keepX+0.2f*Mathf.Sin((float)(time*2)) ,trans.localPosition.y,trans.localPosition.z);
+            trans.localPosition=new Vector3(keepX+0.2f*Mathf.Sin(time*2) ,trans.localPosition.y,trans.localPosition.z);
             yield return new WaitForFixedUpdate();
         }
         trans.localPosition=new Vector3(keepX ,trans.localPosition.y,trans.localPosition.z);
@@ -257,7 +256,7 @@ public class selection : MonoBehaviour
         UnityScript.Lang.Array ps= new UnityScript.Lang.Array();
         ps.Push(org);
         while (num-->0){
-            Transform t= ((Transform)Instantiate(org,org.position,org.rotation)).transform;
+            Transform t= (Transform)Instantiate(org,org.position,org.rotation);
             t.name= org.name+(num+1);
             t.parent= org.parent;
             ps.Push(t);
@@ -268,14 +267,14 @@ public class selection : MonoBehaviour
         if (range >2.28f){
             range=2.28f;
         }
-        Vector3 pos= org.localPosition+new Vector3((range * 0.5f),(float)0,(float)0);
+        Vector3 pos= org.localPosition+new Vector3(range * 0.5f,0,0);
         // Divides by sum-1, so a single character gives an infinite scale and step.
         Vector3 scale= Vector3.one*range/(data.playerAsset.sum-1);
         float move= range/(data.playerAsset.sum-1);
         foreach( Transform t in ps  ){
             t.localPosition=pos;
             t.localScale=scale;
-            pos-=new Vector3(move,(float)0,(float)0);
+            pos-=new Vector3(move,0,0);
         }
         return ps;
     }
@@ -323,23 +322,21 @@ public class selection : MonoBehaviour
         // Parity of the index picks which of the two stage points (front or back) holds this
         // character, so consecutive characters alternate sides as the stage turns 180 degrees
         // each.
-        float posID= nowID-(int)(Mathf.Floor((float)(nowID/2)))*2;
+        float posID= nowID-(int)(Mathf.Floor(nowID/2))*2;
         // Icons, locker, name and skill board are only rebuilt when the centred character changes,
         // not on every drag frame.
         if (PG[id].keepID!=nowID){
             PG[id].keepID=nowID;
             for (int x=0;x < PG[id].icons.Length;x++){
                 // The centred character's icon is opaque and the others are dimmed to 20% alpha.
-                var icon= (x==nowID)? 1:0.2f;
                 var color= PG[id].icons[x].renderer.material.color;
-                color.a= icon;
+                color.a= (x==nowID)? 1:0.2f;
                 PG[id].icons[x].renderer.material.color= color;
             }
             // The locker turned 180 degrees marks an unlocked character; the action button copies
             // this angle, and _key_Up reads it (below 90 means locked) to choose buy or upgrade.
-            var state= ! data.playerAsset.list[nowID].locked ? 180:0;
             var v3= PG[id].locker.localEulerAngles;
-            v3.y= state;
+            v3.y= ! data.playerAsset.list[nowID].locked ? 180:0;
             PG[id].locker.localEulerAngles= v3;
             PG[id].nameText.text= data.playerAsset.list[nowID].name;
             data.player._agent(id,nowID,PG[id].player[(int)posID]);
@@ -347,9 +344,8 @@ public class selection : MonoBehaviour
             // an unlocked character (0 once fully upgraded) and the purchase price for a locked
             // one.
             if (touchId == 0){
-                float angle= PG[id].locker.localEulerAngles.y;
                 var v31= action.localEulerAngles;
-                v31.y= angle;
+                v31.y= PG[id].locker.localEulerAngles.y;
                 action.localEulerAngles= v31;
                 price.text= data.Game.sys.changeNumber((!data.playerAsset.list[nowID].locked)?(!upgradeS.isFull())?data.player.agent[0].setting.priceUp:0:data.playerAsset.list[nowID].price);
             }
@@ -463,10 +459,10 @@ public class selection : MonoBehaviour
         if (PG[id].arrow[0]){
             // The left arrow hides at angle 0 and the right one at angleMax, the two ends of the
             // list.
-            PG[id].arrow[0].gameObject.active=((angle>0)?1:0)!= 0;
+            PG[id].arrow[0].gameObject.active=angle>0;
         }
         if (PG[id].arrow[1]){
-            PG[id].arrow[1].gameObject.active=((angle<data.playerAsset.angleMax)?1:0) != 0;
+            PG[id].arrow[1].gameObject.active=angle<data.playerAsset.angleMax;
         }
     }
     public virtual void  _player_unlock (){
@@ -484,13 +480,12 @@ public class selection : MonoBehaviour
             v3y.y= angle;
             PG[0].locker.localEulerAngles= v3y;
             price.text= data.Game.sys.changeNumber(data.player.agent[0].setting.priceUp);
-            _player_showNew(0,(int)(id1-(int)(Mathf.Floor((float)(id1/2)))*2),0);
+            _player_showNew(0,id1-(int)(Mathf.Floor(id1/2))*2,0);
             if (data.Game.mode == state.single && id2==id1){
-                angle=180;
                 var v31= PG[1].locker.localEulerAngles;
                 v31.y= angle;
                 PG[1].locker.localEulerAngles= v31;
-                _player_showNew(1,(int)(id2-(int)(Mathf.Floor((float)(id2/2)))*2),0);
+                _player_showNew(1,id2-(int)(Mathf.Floor(id2/2))*2,0);
             }
             // Progress is saved right after a purchase.
             data.Game.sys.StartCoroutine(data.Game.sys.save());
@@ -554,7 +549,7 @@ public class selection : MonoBehaviour
         }
         if (PG[1].root){
             // Moving the opponent stage 100 units aside hides it while the upgrade panel is open.
-            PG[1].root.localPosition= !upgradeShow?Vector3.zero:new Vector3(-100,(float)0,(float)0);
+            PG[1].root.localPosition= !upgradeShow?Vector3.zero:new Vector3(-100,0,0);
         }
         buttons.SetActiveRecursively(!upgradeShow);
         playerInfoT.gameObject.SetActiveRecursively(!upgradeShow);
@@ -585,7 +580,7 @@ public class selection : MonoBehaviour
                 var color= readyR.material.color;
                 // Alpha goes negative half the time, so the marker blinks on and off rather than
                 // fading smoothly.
-                var get= color.a= Mathf.Sin(8*Time.time);
+                color.a= Mathf.Sin(8*Time.time);
                 readyR.material.color= color;
                 yield return new WaitForFixedUpdate();
             }
@@ -722,9 +717,8 @@ public class selection : MonoBehaviour
             float keepTime= setPlayerTime;
             while (keepTime== setPlayerTime && time<1){
                 time+=2*Time.deltaTime;
-                var angle= Mathf.Lerp(180,(float)0,time);
                 var v3= PG[1].qi.localEulerAngles;
-                v3.y= angle;
+                v3.y= Mathf.Lerp(180,0,time);
                 PG[1].qi.localEulerAngles= v3;
                 yield return new WaitForFixedUpdate();
             }
@@ -741,13 +735,10 @@ public class selection : MonoBehaviour
             if (! upgradeShow){
                 this.skillBoard.setSkill(1);
             }
-            int x=0;
             foreach (Transform t in PG[1].icons){
-                var icon= 0.2f;
                 var color= t.renderer.material.color;
-                color.a= icon;
+                color.a= 0.2f;
                 t.renderer.material.color= color;
-                x+=1;
             }
             setPlayerTime= Time.time;
             Material mat= PG[1].nameText.renderer.material;
@@ -755,15 +746,13 @@ public class selection : MonoBehaviour
             // Blinks until setPlayerTime changes, which happens when an opponent is received or
             // the disconnect animation starts; then full alpha is restored.
             while (keepTime== setPlayerTime){
-                var get= Mathf.Sin(3*Time.time);
                 var color= mat.color;
-                color.a= get;
+                color.a= Mathf.Sin(3*Time.time);
                 mat.color= color;
                 yield return new WaitForFixedUpdate();
             }
-            var alpha= 1;
             var color1= mat.color;
-            color1.a= alpha;
+            color1.a= 1;
             mat.color= color1;
         }
     }
@@ -813,9 +802,8 @@ public class selection : MonoBehaviour
             PG[1].player[1].parent= PG[1].point[1];
             PG[1].player[1].localPosition= PG[1].player[1].localEulerAngles= Vector3.zero;
         }
-        var angle1= 180;
         var v31= PG[1].qi.localEulerAngles;
-        v31.y= angle1;
+        v31.y= 180;
         PG[1].qi.localEulerAngles= v31;
         // The new opponent goes on the front point while the stage is turned to 180, so it appears
         // as the stage turns back to 0.
@@ -825,9 +813,8 @@ public class selection : MonoBehaviour
         }
         int x = 0;
         foreach (Transform t in PG[1].icons){
-            var icon= x==player.id?1:0.2f;
             var color= t.renderer.material.color;
-            color.a= icon;
+            color.a= x==player.id?1:0.2f;
             t.renderer.material.color= color;
             x+=1;
         }
@@ -841,16 +828,14 @@ public class selection : MonoBehaviour
             var keepTime= setPlayerTime;
             while (keepTime== setPlayerTime && time<1){
                 time+= 2*Time.deltaTime;
-                var angle= Mathf.Lerp(180,(float)0,time);
                 var v3z= PG[1].qi.localEulerAngles;
-                v3z.y= angle;
+                v3z.y= Mathf.Lerp(180,0,time);
                 PG[1].qi.localEulerAngles= v3z;
                 yield return new WaitForFixedUpdate();
             }
         }else{
-            var angle= 0;
             var v3= PG[1].qi.localEulerAngles;
-            v3.y= angle;
+            v3.y= 0;
             PG[1].qi.localEulerAngles= v3;
         }
         if (PG[1].player[1]){

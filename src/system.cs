@@ -18,8 +18,7 @@ public class system : MonoBehaviour
  {
   data.playerAsset = new playerAsset("Players/PlayerSkill");
   Vector3 camMask_L = camMask.transform.localScale;
-  float V = (1f*Screen.width/Screen.height);
-  camMask_L.x = V;
+  camMask_L.x = 1f*Screen.width/Screen.height;
   camMask.transform.localScale = camMask_L;
   data.player.camera = cam;
   
@@ -350,12 +349,10 @@ public class system : MonoBehaviour
    IAP.unlock = true;
    if(data.playerAsset.list != null)
    {
-    int i=0;
     foreach(playerSetting set in data.playerAsset.list)
     {
      set.locked = false;
      set.level.speed = set.level.power = set.level.stamina = 10;
-     i++;
     }
    }
    

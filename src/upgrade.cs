@@ -89,7 +89,7 @@ public class upgrade: MonoBehaviour
      go.parent = Pick.root;
      float rot = (10-level)*36;
      Vector3 lEA = go.localEulerAngles;
-     go.localEulerAngles = lEA = new Vector3(lEA.x,lEA.y,rot);
+     go.localEulerAngles = new Vector3(lEA.x,lEA.y,rot);
      go.localScale = Pick.root.localScale;
      go.gameObject.active = gameObject.active;
     }
