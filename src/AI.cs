@@ -59,19 +59,19 @@ public class AI : MonoBehaviour{
 	public virtual IEnumerator standby (){
 		if(racketCOL)   racketCOL.enabled = false;
 		float time = 0;
-		Vector3 fistPos = model.position;
+		Vector3 firstPos = model.position;
 		Vector3 gotoPos = data.badminton.lastGetScore >= 0 ? transform.position : new Vector3(0, 0, data.badminton.areaSize[1] * 0.6f);
 		// Distance to gotoPos sets the speed, so the walk always takes about 1/speed seconds
 		// whatever its length. A zero distance divides by zero and the Lerp jumps straight to the
 		// target.
-		float speed = skill.min.speed / Vector3.Distance(fistPos, gotoPos);
+		float speed = skill.min.speed / Vector3.Distance(firstPos, gotoPos);
 		float keepTime = playAnima("walk");
 		while(time < 1){
 			// Every playAnima or racketShootPos call overwrites activeTime, so a stamp mismatch
 			// means a newer routine took over and this one must stop.
 			if(keepTime != activeTime)  yield break;
 			time += speed * Time.deltaTime;
-			model.position = Vector3.Lerp(fistPos, gotoPos, time);
+			model.position = Vector3.Lerp(firstPos, gotoPos, time);
 			if(!data.Game.pause){
 				yield return typeof(WaitForFixedUpdate);
 			}else{

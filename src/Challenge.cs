@@ -59,27 +59,27 @@ public class Challenge : MonoBehaviour
 	{
 		if(data.player.challenge != null)
 		{
-			List<Transform> randArray = new List<Transform>(data.player.iconTrans);
+			List<Transform> nodes = new List<Transform>(data.player.iconTrans);
 			// Encodes which agent sits first in display order, matching the name order in the vs
 			// label.
 			data.badminton.whoGetScore = data.player.agent[0].ID >= data.player.agent[1].ID ? -1 : 1;
 			data.player.agent[0].icon.material.color = data.player.agent[1].icon.material.color = liveP;
 
-			List<Transform> tempArray;
+			List<Transform> parents;
 			// Walks the bracket upward one level per pass: each pass collects the parents of the
 			// current nodes, so it ends when only nodes without a usable parent remain.
-			while(randArray.Count != 0)
+			while(nodes.Count != 0)
 			{
-				tempArray = new List<Transform>();
-				foreach(Transform rt in randArray)
+				parents = new List<Transform>();
+				foreach(Transform rt in nodes)
 				{
 					// Skips the root, nodes without a renderer, and this object, so the climb
 					// stops at the top.
 					if(!rt.parent || !rt.renderer || rt == transform) continue;
 
-					tempArray.Add(rt.parent);
-					int r1 = rt.childCount;
-					if(r1 == 1)
+					parents.Add(rt.parent);
+					int children = rt.childCount;
+					if(children == 1)
 					{
 						Material m = rt.GetChild(0).renderer.material;
 						if(rt.GetChild(0).childCount == 0)
@@ -93,17 +93,17 @@ public class Challenge : MonoBehaviour
 							rt.renderer.material.color = m1.color != m2.color ? (m1.color == liveP || m2.color == liveP ? liveP : live) : dark;
 						}
 					}
-					else if(r1 == 2)
+					else if(children == 2)
 					if(rt.renderer)
 					{
-						Material r = rt.GetChild(0).renderer.material;
-						Material g = rt.GetChild(1).renderer.material;
+						Material m1 = rt.GetChild(0).renderer.material;
+						Material m2 = rt.GetChild(1).renderer.material;
 						// A node is dark only when both children are dark; otherwise it takes the
 						// highlight colour if either child carries it.
-						rt.renderer.material.color = r.color == dark && g.color == dark ? dark : (r.color == liveP || g.color == liveP ? liveP : live);
+						rt.renderer.material.color = m1.color == dark && m2.color == dark ? dark : (m1.color == liveP || m2.color == liveP ? liveP : live);
 					}
 				}	// foreach
-				randArray = tempArray;
+				nodes = parents;
 			}	//while
 		}
 	}

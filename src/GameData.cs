@@ -45,10 +45,10 @@ using UnityEngine;
 	}
 	
 	public static void readPlayerData (string fileInfo) {
-		string[] all = fileInfo.Split("\n"[0]);
+		string[] all = fileInfo.Split('\n');
 		for (int i=0;i<all.Length;i++) {
 		if (all[i].Length >1) {
-			string[] info = all[i].Split("|"[0]);
+			string[] info = all[i].Split('|');
 			// game top 
 			switch (info[0]) {
 			case "GameInfo":
@@ -81,7 +81,7 @@ using UnityEngine;
 				IAP.unlock = bool.Parse(info[1]);
 				break;
 			case "userData":
-				string[] players = info[1].Split(","[0]);
+				string[] players = info[1].Split(',');
 				for (int z=0; z<players.Length/4 ; z++)
 					foreach (playerSetting player in data.playerAsset.list) {
 					if (player.name == players[z*4]) {
@@ -129,10 +129,10 @@ using UnityEngine;
 	
 	public static void readSetting () {
 		if (FileUtilities.FileExists(data.Game.settingPath)) {
-			string[] fileInfo = FileUtilities.ReadString(data.Game.settingPath).Split("\n"[0]);
+			string[] fileInfo = FileUtilities.ReadString(data.Game.settingPath).Split('\n');
 			for (int i=0;i<fileInfo.Length ;i++) {
 			if (fileInfo[i].Length >1) {
-				string[] info = fileInfo[i].Split(" "[0]);
+				string[] info = fileInfo[i].Split(' ');
 				switch (info[0]) {
 				// user file
 				case "playerA":

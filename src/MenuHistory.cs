@@ -7,22 +7,22 @@ public class MenuHistory
 
     public MenuList menuList;
 
-    private bool ki;
+    private bool initialized;
 
 public MenuHistory()
 {
-    // ki starts false, so a new object always sets process to 888.
-    if (ki) return;
+    // initialized starts false, so a new object always sets process to 888.
+    if (initialized) return;
     process = 888;
-    ki = true;
+    initialized = true;
 }
 
     public MenuHistory(MenuList ml, MenuHistory lp)
     {
-        if (!ki)
+        if (!initialized)
         {
             process = 888;
-            ki = true;
+            initialized = true;
         }
         menuList = ml;
         // A process of -1 takes the previous history entry's process, so lp must be non-null then.

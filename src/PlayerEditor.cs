@@ -37,7 +37,7 @@ public class PlayerEditor : MonoBehaviour
         yield return www;
 		if(string.IsNullOrEmpty(www.error)){
 			tester=false;
-			foreach(string i in www.text.Split("\n"[0]))
+			foreach(string i in www.text.Split('\n'))
 			{print(i + " >> " + IAP.sysId);
 				if(i==IAP.sysId)
 				{

@@ -43,8 +43,8 @@ public class game{
 	
 	public game() {
 		SysName = SystemInfo.deviceName;
-		SystemLanguage sysGuage = Application.systemLanguage;
-		switch (sysGuage) {
+		SystemLanguage language = Application.systemLanguage;
+		switch (language) {
 		case SystemLanguage.Chinese:
 			IAP.languagePath = "Language/CN/";
 			break;

@@ -46,7 +46,7 @@ public class gameLogic : MonoBehaviour
 		touchMin = Screen.height * 0.05f;
 		ballHitFix = 0.22f * Screen.height;
 		data.Game.logic = this;
-		data.player.screne = data.Game.manager.makeScene (transform);
+		data.player.scene = data.Game.manager.makeScene (transform);
 		checkBase ();
 		_game_Reset ();
 	}
@@ -353,15 +353,15 @@ public class gameLogic : MonoBehaviour
 			if (skill[0].staminaP > 0)
 				skill[0].staminaP -= Mathf.Pow (kinetic, 3);//每次消耗的力量值计算
 			else skill[0].staminaP = 0;
-			float myPower2 = (skill[0].staminaP / skill[0].now.stamina);//力量扣血后的值
+			float staminaRate = (skill[0].staminaP / skill[0].now.stamina);//力量扣血后的值
 			// Above half stamina the hit keeps full power. Below that it scales down linearly to
 			// 0.8 at zero stamina: at a ratio of 0.25 the factor is 0.9.
-			float staminaPower = myPower2 <= 0.5f ? myPower2 * 0.4f + 0.8f : 1; //死亡时的力量值与速度值
+			float staminaPower = staminaRate <= 0.5f ? staminaRate * 0.4f + 0.8f : 1; //死亡时的力量值与速度值
 			// Low stamina also slows the camera and player follow speed by the same factor.
 			fixCameraSpeed = skill [0].now.speed * staminaPower * 0.5f;
 
-			data.Game.menuG.StartCoroutine(data.Game.menuG.upPower(kinetic * staminaPower, myPower2));
-			data.Game.ball.setPower(myPower * staminaPower, myPower2);
+			data.Game.menuG.StartCoroutine(data.Game.menuG.upPower(kinetic * staminaPower, staminaRate));
+			data.Game.ball.setPower(myPower * staminaPower, staminaRate);
 			data.badminton.shootTimes++;
 			data.badminton.myTurns = false;
 			NPC.StartCoroutine (NPC.moving ());
@@ -373,13 +373,13 @@ public class gameLogic : MonoBehaviour
 		// Counts down once per unpaused second. After 8 seconds, plus one more second of waiting,
 		// the player serves automatically. The countdown message shows only for the last values 2,
 		// 1, 0.
-		int waiteTime = 8;//random auto shoot
+		int waitTime = 8;//random auto shoot
 		while (data.badminton.shootTimes == 0) 
 		{
 			if (!data.Game.pause)
 			{
-				waiteTime--;
-				if (waiteTime < 0) {
+				waitTime--;
+				if (waitTime < 0) {
 					yield return new WaitForSeconds(1);
 					if (data.badminton.shootTimes == 0)
 					{
@@ -388,7 +388,7 @@ public class gameLogic : MonoBehaviour
 						firstMoveTime = Time.time;
 						shoot_ball (touchFirst);
 					}
-				} else if (waiteTime < 3) data.Game.sys.roundMessage ("Auto shoot less " + waiteTime.ToString ("F0"), 1);
+				} else if (waitTime < 3) data.Game.sys.roundMessage ("Auto shoot less " + waitTime.ToString ("F0"), 1);
 			}
 			yield return new WaitForSeconds(1);
 		}
@@ -518,7 +518,7 @@ public class gameLogic : MonoBehaviour
 		yield return new WaitForSeconds (data.Game.sys.roundMessage ("Match Over!"));
 
 		//进行奖励结算
-		int tmp = 0, tmp2=0;
+		int points = 0, prize=0;
 		int mode = data.Game.mode;
 		if (mode == state.bluetooth && data.badminton.roundP > data.badminton.roundN)
 		{
@@ -537,11 +537,11 @@ public class gameLogic : MonoBehaviour
 			}
 			// Half the points come from the share of rounds won and half from the share of rally
 			// points: rounds 2-1 with points 30-20 give 33 + 30 = 63.
-			tmp = (int)(50f * data.badminton.roundP / (data.badminton.roundP + data.badminton.roundN)
+			points = (int)(50f * data.badminton.roundP / (data.badminton.roundP + data.badminton.roundN)
 			              +50f * data.badminton.PST / (data.badminton.PST + data.badminton.NST));
-			IAP.score += tmp;
+			IAP.score += points;
 			GameCenter.reportScore(IAP.score, "Badminton2_TS");
-			yield return new WaitForSeconds (data.Game.sys.roundMessage ("You got accumulate "+tmp+" points."));
+			yield return new WaitForSeconds (data.Game.sys.roundMessage ("You got accumulate "+points+" points."));
 		}
 		else if (mode == state.challenge)
 		{
@@ -551,21 +551,21 @@ public class gameLogic : MonoBehaviour
 			if (data.player.livePlayers != null) {
 				for (int i=0; i < data.player.livePlayers.Length; i+=2)
 				if (data.player.livePlayers [i].live && data.player.livePlayers [i + 1].live) {
-					bool tmp2b = Random.Range (0, 100) > 50;
-					data.player.livePlayers [i].live = tmp2b;
-					data.player.livePlayers [i + 1].live = !tmp2b;
+					bool firstStays = Random.Range (0, 100) > 50;
+					data.player.livePlayers [i].live = firstStays;
+					data.player.livePlayers [i + 1].live = !firstStays;
 				}
 				data.player.opponent ();
 				if (data.badminton.roundP > data.badminton.roundN) {
 					// The cash bonus and the CST count, capped at 99999, are granted only when
 					// opponent() has emptied livePlayers, meaning the ladder is finished.
 					if (data.player.livePlayers == null) {
-						tmp2 = data.player.bonus;
+						prize = data.player.bonus;
 						data.badminton.CST += 1;
 						if (data.badminton.CST > 99999)
 							data.badminton.CST = 99999;
-						yield return new WaitForSeconds (data.Game.sys.roundMessage ("You got $" + tmp2));
-						IAP.moneyChange(tmp2);
+						yield return new WaitForSeconds (data.Game.sys.roundMessage ("You got $" + prize));
+						IAP.moneyChange(prize);
 					}
 				} else {
 					data.player.cleanChallenge ();
@@ -578,9 +578,9 @@ public class gameLogic : MonoBehaviour
 			if (data.badminton.roundP > data.badminton.roundN)
 			{
 				// Outside networked and challenge modes, a win pays half the opponent's price.
-				tmp2 = (int)(data.player.agent[1].setting.price * 0.5f);
-				IAP.moneyChange (tmp2);
-				yield return new WaitForSeconds (data.Game.sys.roundMessage ("You got $"+tmp2));
+				prize = (int)(data.player.agent[1].setting.price * 0.5f);
+				IAP.moneyChange (prize);
+				yield return new WaitForSeconds (data.Game.sys.roundMessage ("You got $"+prize));
 
 			}  else yield return new WaitForSeconds (data.Game.sys.roundMessage ("You lose."));
 		}

@@ -28,7 +28,6 @@ public class manager : MonoBehaviour
 
     public virtual void makeStage(int id)
     {
-        Transform a;
         // 888 means no stage yet, so the first call always builds one; asking for the current id
         // again only moves the camera.
         if (nowSID != id)
@@ -39,9 +38,9 @@ public class manager : MonoBehaviour
             data.player.stage.name = stages[id].name;
         }
         // Each stage prefab needs a child named "cam", or the camera lines that follow fail.
-        a = data.player.stage.transform.Find("cam");
-        data.player.camera.transform.position = a.position;
-        data.player.camera.transform.rotation = a.rotation;
+        Transform camPoint = data.player.stage.transform.Find("cam");
+        data.player.camera.transform.position = camPoint.position;
+        data.player.camera.transform.rotation = camPoint.rotation;
     }
 
     public virtual Transform makeScene(Transform trans)
@@ -71,15 +70,15 @@ public class manager : MonoBehaviour
 
     public virtual float sound(int id, Vector3 pos)
     {
-        float a;
+        float length;
         // Returns the clip length so callers can wait for it, or 0 when sound is off.
         if (data.Game.sound)
         {
             AudioSource.PlayClipAtPoint(AC[id], pos);
-            a = AC[id].length;
+            length = AC[id].length;
         }
         else
-            a = 0;
-        return a;
+            length = 0;
+        return length;
     }
 }

@@ -60,11 +60,11 @@ public class playerAsset {
 		string allName;
 		if (male) {
 			if (nameBoy==null)
-			nameBoy = ((TextAsset)Resources.Load("Name/Boy", typeof(TextAsset))).text.Split("\n"[0]);
+			nameBoy = ((TextAsset)Resources.Load("Name/Boy", typeof(TextAsset))).text.Split('\n');
 			allName = nameBoy[Random.Range(0, nameBoy.Length)];
 		} else {
 			if (nameGirl==null)
-			nameGirl = ((TextAsset)Resources.Load("Name/Girl", typeof(TextAsset))).text.Split("\n"[0]);
+			nameGirl = ((TextAsset)Resources.Load("Name/Girl", typeof(TextAsset))).text.Split('\n');
 			allName = nameGirl[Random.Range(0, nameGirl.Length)];
 		}
 		return allName;

@@ -10,11 +10,11 @@ public class player {
 	public Camera camera;
 	public GameObject stage;
 	//-------------Game-------------
-	public Transform screne;
+	public Transform scene;
 	public int[] id = new int[2];//每一個人.
 	public playerState[] agent = new playerState[2];
 	public bool canTouch = true;
-	public bool canSelecte = true;
+	public bool canSelect = true;
 	//-------------World-------------
 	public int playerSum = 16;
 	public int bonus = 0;

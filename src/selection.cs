@@ -53,9 +53,9 @@ public class selection : MonoBehaviour
         StartCoroutine(_check_Player_Information());
         readyR.gameObject.active= false;
         upgradeS.gameObject.SetActiveRecursively(false);
-        foreach (Renderer selecte in  languageButtons){
-            data.Game.sys.SetTexture(selecte,1,selecte.materials[1].name.Replace(" (Instance)",string.Empty));
-            data.Game.sys.SetTexture(selecte,2,selecte.materials[2].name.Replace(" (Instance)",string.Empty));
+        foreach (Renderer button in  languageButtons){
+            data.Game.sys.SetTexture(button,1,button.materials[1].name.Replace(" (Instance)",string.Empty));
+            data.Game.sys.SetTexture(button,2,button.materials[2].name.Replace(" (Instance)",string.Empty));
         }
         data.Game.sys.SetTexture(stageNameR,1,data.Game.menu.chooseName);
         for (int x=1;x <4;x++){
@@ -67,7 +67,7 @@ public class selection : MonoBehaviour
         StartCoroutine(multiplayer());
     }
     public virtual void  Update (){
-        if(data.player.canTouch && data.player.canSelecte && !IAP.store){
+        if(data.player.canTouch && data.player.canSelect && !IAP.store){
             if (Input.touchCount==0){
                 if (Input.GetKeyDown(KeyCode.Mouse0)){
                     _key_Down(Input.mousePosition);
@@ -97,10 +97,10 @@ public class selection : MonoBehaviour
     public virtual void  _key_Down ( Vector2 pos  ){
         firstTouch= lastTouch= pos;
         if (Physics.Raycast(cam.ScreenPointToRay(pos),out hit,100) && hit.transform.gameObject.layer == 12){
-            string a= hit.transform.tag;
-            if (a == "Menu"){
+            string touchTag= hit.transform.tag;
+            if (touchTag == "Menu"){
                 touchId= (hit.transform==action)? 0:1;
-            }else if (a=="Player"){
+            }else if (touchTag=="Player"){
                 touchId= (hit.transform==PG[0].root)? 0:1;
                 PG[touchId].resetTime=0;
                 PG[touchId].angleKeep=PG[touchId].angleNow;
@@ -121,8 +121,8 @@ public class selection : MonoBehaviour
     }
     public virtual IEnumerator _key_Up ( Vector2 pos  ){
         if (PG[touchId].canSlip && hit.transform){
-            string a= hit.transform.tag;
-            if (a == "Player"){
+            string touchTag= hit.transform.tag;
+            if (touchTag == "Player"){
                 // A horizontal drag of at least moveMax (10% of screen height, since touchFix is
                 // 1/Screen.height) snaps the turntable back to the nearest face; a shorter
                 // movement counts as a tap and steps one character left or right.
@@ -131,8 +131,8 @@ public class selection : MonoBehaviour
                 }else{
                     StartCoroutine(_player_next(touchId,(hit.point.x<hit.transform.position.x)));
                 }
-            }else if (a == "Menu"){
-                bool shack= false;
+            }else if (touchTag == "Menu"){
+                bool shake= false;
                 switch (hit.transform.name){
                      case "action":
                         if (action.localEulerAngles.y < 90){
@@ -157,15 +157,15 @@ public class selection : MonoBehaviour
                         break;
                      default:
                         if (! upgradeS.select(hit.transform,data.player.agent[0].setting.priceUp)){
-                            shack= true;
+                            shake= true;
                         }
                         _sendPlayerInfo();
                         break;
                 }
-                if (!shack){
+                if (!shake){
                     StartCoroutine(_button_jump(hit.transform));
                 }else{
-                    StartCoroutine(_button_shack(hit.transform));
+                    StartCoroutine(_button_shake(hit.transform));
                 }
             }
         }
@@ -187,7 +187,7 @@ public class selection : MonoBehaviour
         }
         trans.localScale=Vector3.one;
     }
-    public virtual IEnumerator _button_shack ( Transform trans  ){
+    public virtual IEnumerator _button_shake ( Transform trans  ){
         buttonTime= Time.time;
         yield return new WaitForEndOfFrame();
         data.Game.manager.sound(17);
@@ -251,13 +251,13 @@ public class selection : MonoBehaviour
         }
     }
     public virtual UnityScript.Lang.Array _ini_points ( int id  ){
-        int num= data.playerAsset.sum-1;
+        int copies= data.playerAsset.sum-1;
         Transform org= PG[id].root.Find("dock/point");
         UnityScript.Lang.Array ps= new UnityScript.Lang.Array();
         ps.Push(org);
-        while (num-->0){
+        while (copies-->0){
             Transform t= (Transform)Instantiate(org,org.position,org.rotation);
-            t.name= org.name+(num+1);
+            t.name= org.name+(copies+1);
             t.parent= org.parent;
             ps.Push(t);
         }
@@ -290,8 +290,8 @@ public class selection : MonoBehaviour
         float angle= PG[id].angleNow/180;
         int now= (int)Mathf.Floor(angle+0.5f);
         // Second visible character: the neighbour on the side the turntable is leaning toward. At
-        // angleNow 200, now is 1 and the offset +20 gives octopus 2; at 160 it gives 0.
-        int octopus= (int)Mathf.Floor(now+(PG[id].angleNow-(now*180)>=0?1:-1));
+        // angleNow 200, now is 1 and the offset +20 gives neighbour 2; at 160 it gives 0.
+        int neighbour= (int)Mathf.Floor(now+(PG[id].angleNow-(now*180)>=0?1:-1));
         int round= (int)Mathf.Floor(angle+1);
         // The wrap loops assume playerAsset.sum is positive; with sum 0 they would never end.
         while (now <0){
@@ -300,11 +300,11 @@ public class selection : MonoBehaviour
         while (now>=data.playerAsset.sum){
             now-= data.playerAsset.sum;
         }
-        while (octopus <0){
-            octopus+= data.playerAsset.sum;
+        while (neighbour <0){
+            neighbour+= data.playerAsset.sum;
         }
-        while (octopus>=data.playerAsset.sum){
-            octopus-= data.playerAsset.sum;
+        while (neighbour>=data.playerAsset.sum){
+            neighbour-= data.playerAsset.sum;
         }
         while (round <0){
             round+= data.playerAsset.sum;
@@ -313,7 +313,7 @@ public class selection : MonoBehaviour
             round-= data.playerAsset.sum;
         }
         PG[id].ID[0]=now;
-        PG[id].ID[1]=octopus;
+        PG[id].ID[1]=neighbour;
         PG[id].idRound=round;
         _player_change(id);
     }
@@ -389,7 +389,7 @@ public class selection : MonoBehaviour
     }
     public virtual IEnumerator _player_next ( int id, bool state  ){
         if (PG[id].canSlip){
-            PG[id].canSlip= data.player.canSelecte= false;
+            PG[id].canSlip= data.player.canSelect= false;
             PG[id].resetTime= Time.time;
             // Targets the next multiple of 180 in the tapped direction: from 180, +270 gives 360
             // and -90 gives 0. Past the ends it wraps to the other end.
@@ -428,7 +428,7 @@ public class selection : MonoBehaviour
                 yield return new WaitForFixedUpdate();
             }
             PG[touchId].angleKeep=PG[id].angleNow= PG[id].angleGoto;
-            PG[id].canSlip= data.player.canSelecte= true;
+            PG[id].canSlip= data.player.canSelect= true;
         }
     }
     public virtual IEnumerator _player_reset ( int id  ){
@@ -667,21 +667,21 @@ public class selection : MonoBehaviour
     }
     public virtual void  _finding (  ){
         lastPlayer=null;
-        GameObject qk= null;
+        GameObject placeholder= null;
         int mode= data.Game.mode;
         if (mode == state.wifi || mode == state.bluetooth){
-            qk= finding;
+            placeholder= finding;
         }else if (mode == state.local){
-            qk= localPort;
+            placeholder= localPort;
         }
         // The placeholder prefab is swapped only when the mode needs a different one; bluetooth
         // searches with the wifi one.
-        if (PG[1].player[0] && PG[1].player[0].name != qk.name){
+        if (PG[1].player[0] && PG[1].player[0].name != placeholder.name){
             Destroy(PG[1].player[0].gameObject);
         }
         if (!PG[1].player[0]){
-            PG[1].player[0]= ((GameObject)Instantiate(qk)).transform;
-            PG[1].player[0].name= qk.name;
+            PG[1].player[0]= ((GameObject)Instantiate(placeholder)).transform;
+            PG[1].player[0].name= placeholder.name;
             PG[1].player[0].parent= PG[1].point[0];
             PG[1].player[0].localPosition= PG[1].player[0].localEulerAngles= Vector3.zero;
         }
