@@ -322,7 +322,7 @@ public class selection : MonoBehaviour
         // Parity of the index picks which of the two stage points (front or back) holds this
         // character, so consecutive characters alternate sides as the stage turns 180 degrees
         // each.
-        float posID= nowID-(int)(Mathf.Floor(nowID/2))*2;
+        int posID= nowID-(int)(Mathf.Floor(nowID/2))*2;
         // Icons, locker, name and skill board are only rebuilt when the centred character changes,
         // not on every drag frame.
         if (PG[id].keepID!=nowID){
@@ -339,7 +339,7 @@ public class selection : MonoBehaviour
             v3.y= ! data.playerAsset.list[nowID].locked ? 180:0;
             PG[id].locker.localEulerAngles= v3;
             PG[id].nameText.text= data.playerAsset.list[nowID].name;
-            data.player._agent(id,nowID,PG[id].player[(int)posID]);
+            data.player._agent(id,nowID,PG[id].player[posID]);
             // Only player 0 owns the action button and price; the price shows the upgrade cost for
             // an unlocked character (0 once fully upgraded) and the purchase price for a locked
             // one.
@@ -364,7 +364,7 @@ public class selection : MonoBehaviour
         // so the next character is already in place before it comes into view.
         if (PG[id].keepIdRound!=PG[id].idRound){
             PG[id].keepIdRound=PG[id].idRound;
-            _player_set(id,(int)(1-posID),1);
+            _player_set(id,1-posID,1);
         }
     }
     /// <summary>
