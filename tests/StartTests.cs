@@ -88,7 +88,6 @@ public class StartTests
 			dir = p.Dir;
 			p.Do("tap point1/qj(Clone) -60 0", "wait 2", "tap action", "wait 2", "tap action", "wait 1", "tap stamina", "wait 2");
 			p.Do("key Escape", "wait 0.2", "tap quitYes");
-			p.Do("quit");
 		}
 		using (Play p = new Play(dir: dir))
 		{

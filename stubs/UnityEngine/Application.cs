@@ -41,7 +41,12 @@ namespace UnityEngine
 		public static string loadedLevelName { get; internal set; } = "";
 		/// <summary>Clears the scene now and builds the level through Engine.LevelBuilder.</summary>
 		public static void LoadLevel(string name) => Engine.LoadLevel(name);
-		public static void Quit() => Engine.QuitRequested = true;
+		/// <summary>Sends OnApplicationQuit to the scripts once, as Unity does before the app closes, and ends the run.</summary>
+		public static void Quit()
+		{
+			if (!Engine.QuitRequested) Engine.SendToAll("OnApplicationQuit");
+			Engine.QuitRequested = true;
+		}
 	}
 
 	public static class SystemInfo
